@@ -12,7 +12,6 @@ public sealed class MelonInfoAttribute(Type type, string name, string version) :
 {
     public Type SystemType { get; } = type;
     public string Name { get; } = name;
-    public string Version { get; } = version;
 }
 
 public abstract class MelonBase
