@@ -8,7 +8,7 @@
  */
 using System;
 using Il2CppScheduleOne.DevUtilities;
-using Il2CppScheduleOne.GameInput;
+using Il2CppScheduleOne;
 using Il2CppScheduleOne.PlayerScripts;
 using MelonLoader;
 using UnityEngine;
