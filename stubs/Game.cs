@@ -1,6 +1,6 @@
 // Stand-in for the game's own types (Schedule I, under MelonLoader's Il2Cpp names), which are
 // not run here: typing, the player singleton and the player camera, set from outside. The camera
-// keeps the field of view it is driven to and prints each call, so a run shows what the mod did.
+// prints each call, so a run shows what the mod did.
 using System.Globalization;
 
 namespace Il2CppScheduleOne
@@ -24,17 +24,14 @@ namespace Il2CppScheduleOne.PlayerScripts
     public sealed class PlayerCamera
     {
         public int ActiveUIElementCount { get; set; }
-        public float FieldOfView { get; private set; } = 70f;
 
         public void OverrideFOV(float fov, float lerpTime)
         {
-            FieldOfView = fov;
             Console.WriteLine(string.Create(CultureInfo.InvariantCulture, $"camera: OverrideFOV({fov}, {lerpTime})"));
         }
 
         public void StopFOVOverride(float lerpTime)
         {
-            FieldOfView = 70f;
             Console.WriteLine(string.Create(CultureInfo.InvariantCulture, $"camera: StopFOVOverride({lerpTime})"));
         }
     }
