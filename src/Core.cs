@@ -81,8 +81,8 @@ public sealed class Core : MelonMod
             // frame is skipped.
             try { cam = PlayerSingleton<PlayerCamera>.Instance; } catch { }
             if (cam == null) return;
-            bool stop = false;
-            try { stop = Il2CppScheduleOne.GameInput.IsTyping; } catch { }
+            bool typing = false;
+            try { typing = Il2CppScheduleOne.GameInput.IsTyping; } catch { }
             // Another mod stores the frame it last aimed on; while that is recent, stay out of its way.
             bool gun = false;
             try
@@ -94,7 +94,7 @@ public sealed class Core : MelonMod
             }
             catch { }
             // With the cursor showing or a menu open, don't zoom.
-            bool open = !stop && !Cursor.visible && cam.ActiveUIElementCount == 0 && !gun;
+            bool open = !typing && !Cursor.visible && cam.ActiveUIElementCount == 0 && !gun;
             var kb = Keyboard.current;
             bool pressed = false, held = false;
             // If the lookup fails, pressed and held stay false, which reads as no input.
