@@ -57,7 +57,7 @@ public sealed class Core : MelonMod
         // For example, a saved 5 becomes 8 and a saved 60 becomes 50.
         _fov = Mathf.Clamp(_start.Value, 8f, 50f);
         foreach (var m in MelonBase.RegisteredMelons)
-            if (m != null && m.Info != null && m != (MelonBase)this && ((m.Info.Name == "Schedule 2.0") || (m.Info.Name ?? "").StartsWith("Schedule 2")))
+            if (m != null && m.Info != null && m != this && ((m.Info.Name == "Schedule 2.0") || (m.Info.Name ?? "").StartsWith("Schedule 2")))
             {
                 _off = true;
                 LoggerInstance.Msg("Schedule 2 is installed and has zoom built in, so Quick Zoom stays off.");
