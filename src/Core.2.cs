@@ -88,7 +88,7 @@ public sealed class Core : MelonMod
             var typing = false;
             try { typing = GameInput.IsTyping; } catch { }
             // Phone, menu, a customer or a note covering the screen, or the cursor freed: stop the zoom there.
-            bool inUi = !typing && !Cursor.visible && cam.ActiveUIElementCount == 0;
+            bool open = !typing && !Cursor.visible && cam.ActiveUIElementCount == 0;
             var kb = Keyboard.current;
             var keyPressed = false;
             var keyDown = false;
@@ -98,18 +98,18 @@ public sealed class Core : MelonMod
             bool want;
             if (_hold.Value)
             {
-                want = inUi && keyDown;
+                want = open && keyDown;
                 _toggled = false;
             }
             else
             {
                 // Leaving the allowed state drops the toggle, so zoom does not come back on its
                 // own once a menu closes.
-                if (!inUi)
+                if (!open)
                     _toggled = false;
                 else if (keyPressed)
                     _toggled = !_toggled;
-                want = inUi && _toggled;
+                want = open && _toggled;
             }
             if (want)
             {
@@ -161,7 +161,7 @@ public sealed class Core : MelonMod
     /// <summary>Debug: toggle the zoom as if you had pressed the key.</summary>
     public static string Toggle()
     {
-        // Hold mode clears this on the next frame, and press mode only zooms while inUi is true.
+        // Hold mode clears this on the next frame, and press mode only zooms while open is true.
         _toggled = !_toggled;
         return "toggled " + _toggled;
     }
